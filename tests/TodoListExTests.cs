@@ -11,15 +11,17 @@ namespace MyTodo.Tests
     {
         private MainForm form;
         private string list = Path.GetTempFileName();
+        private StringWriter log = new StringWriter();
 
         public TodoListExTests()
         {
-            File.WriteAllText(list, "Shop\n\tMilk\n\t\tOat milk\nHome\n\tmilky way\n");
+            File.WriteAllText(list, "Shop\n\tMilk\n\t\tOat milk\n\tmilky way\nHome\n\tbread\n");
             MainController controller = new MainController();
             new TodoListEx(controller);
             form = controller.MyForm;
             form.OpenList(list);
             form.Show();
+            Console.SetOut(log);
         }
 
         public void Dispose()
@@ -32,6 +34,31 @@ namespace MyTodo.Tests
         {
             typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(form.toolbar, new object[] { new ToolBarButtonClickEventArgs(form.toolbar.Buttons[button]) });
+        }
+
+        private void Press(Keys keys)
+        {
+            typeof(MainForm).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(form, new object[] { new Message(), keys });
+        }
+
+        private Control.ControlCollection Find(string text)
+        {
+            Press(Keys.Control | Keys.F);
+            Control.ControlCollection panel = form.group_todos.Controls[1].Controls;
+            panel[1].Text = text;
+            return panel;
+        }
+
+        private string Selected
+        {
+            get { return form.tview.SelectedNode.Text; }
+        }
+
+        private void AssertPanel(bool open)
+        {
+            Assert.Equal(open ? 2 : 1, form.group_todos.Controls.Count);
+            Assert.Equal(open, form.toolbar.Buttons[3].Pushed);
         }
 
         [Fact]
@@ -70,6 +97,61 @@ namespace MyTodo.Tests
             {
                 Assert.True(form.toolbar.Buttons[i].Enabled);
             }
+        }
+
+        [Fact]
+        public void SearchButtonAndCtrlFOpenAndCloseThePanel()
+        {
+            Click(3);
+            AssertPanel(true);
+            Click(3);
+            AssertPanel(false);
+            Press(Keys.Control | Keys.F);
+            AssertPanel(true);
+            Press(Keys.Control | Keys.F);
+            AssertPanel(false);
+        }
+
+        [Fact]
+        public void TypingFocusesTheFirstMatchAndEnablesNextAndPrevious()
+        {
+            Control.ControlCollection panel = Find("MILK");
+            Assert.Equal("Milk", Selected);
+            Assert.True(panel[2].Enabled && panel[3].Enabled);
+            panel[1].Text = "";
+            Assert.False(panel[2].Enabled || panel[3].Enabled);
+            panel[1].Text = "zzz";
+            Assert.Contains("Item 'zzz' not found.", log.ToString());
+        }
+
+        [Fact]
+        public void NextAndF3StepForwardAndWrapToTheFirstMatch()
+        {
+            Control.ControlCollection panel = Find("milk");
+            ((Button)panel[2]).PerformClick();
+            Assert.Equal("Oat milk", Selected);
+            Press(Keys.F3);
+            Assert.Equal("milky way", Selected);
+            ((Button)panel[2]).PerformClick();
+            Assert.Equal("Milk", Selected);
+        }
+
+        [Fact]
+        public void PreviousStepsBackAndWrapsToTheLastMatch()
+        {
+            Control.ControlCollection panel = Find("milk");
+            ((Button)panel[3]).PerformClick();
+            Assert.Equal("milky way", Selected);
+            ((Button)panel[3]).PerformClick();
+            Assert.Equal("Oat milk", Selected);
+        }
+
+        [Fact]
+        public void ClosingTheListRemovesThePanelAndReleasesTheToggle()
+        {
+            Find("milk");
+            form.CloseList();
+            AssertPanel(false);
         }
     }
 }
