@@ -154,13 +154,14 @@ namespace MyTodo.Plugins
             }
             Found = false;
             FirstResult = null;
+            LastResult = null;
             if (SearchIndex < 0)
             {
                 SearchIndex = int.MaxValue; // 2147483647
                 // With SearchIndex at int.MaxValue no counter can equal it, so this pass counts
                 // every match and leaves LastResult on the final one. The return value is that
                 // match's zero-based index, so the pass below focuses it. With no matches it
-                // returns -1 and LastResult keeps any earlier value.
+                // returns -1 and LastResult stays null.
                 SearchIndex = SearchNodes(Base.MyForm.tview.Nodes, -1);
                 if (LastResult == null)
                 {

@@ -153,5 +153,17 @@ namespace MyTodo.Tests
             form.CloseList();
             AssertPanel(false);
         }
+
+        [Fact]
+        public void PreviousAfterASearchWithNoMatchFocusesNothingNew()
+        {
+            Control.ControlCollection panel = Find("milk");
+            ((Button)panel[2]).PerformClick();
+            panel[1].Text = "zzz";
+            log.GetStringBuilder().Clear();
+            ((Button)panel[3]).PerformClick();
+            Assert.Equal("Oat milk", Selected);
+            Assert.Contains("Item 'zzz' not found.", log.ToString());
+        }
     }
 }
