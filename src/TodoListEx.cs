@@ -71,7 +71,7 @@ namespace MyTodo.Plugins
             {
                 ToggleSearch();
             }
-            if (hotkey == NextResult)
+            if (hotkey == NextResult && t != null)
             {
                 // F3 goes forward only, the same as the next button.
                 SearchIndex++;

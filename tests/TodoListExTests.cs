@@ -127,6 +127,7 @@ namespace MyTodo.Tests
         [Fact]
         public void NextAndF3StepForwardAndWrapToTheFirstMatch()
         {
+            Press(Keys.F3);
             Control.ControlCollection panel = Find("milk");
             ((Button)panel[2]).PerformClick();
             Assert.Equal("Oat milk", Selected);
