@@ -14,8 +14,8 @@ namespace MyTodo.Plugins
 
         private const Keys SearchKey = (Keys.Control | Keys.F);
         private const Keys NextResult = (Keys.F3);
-        private ToolBarButton ExpandAll;
         private ToolBarButton CollapseAll;
+        private ToolBarButton ExpandAll;
         private ToolBarButton Search;
         private MainController Base;
         private Panel sPanel;
@@ -34,22 +34,22 @@ namespace MyTodo.Plugins
             tsep.Style = ToolBarButtonStyle.Separator;
             Base.MyForm.toolbar.Buttons.Add(tsep);
             Base.MyForm.toolbar.ImageList.Images.Add((System.Drawing.Icon)rm.GetObject("CollapseAll.ico"));
-            ExpandAll = new ToolBarButton();
+            CollapseAll = new ToolBarButton();
             // Count - 1 is the index of the icon just added, so each button must be built right
             // after its icon is added.
-            ExpandAll.ImageIndex = Base.MyForm.toolbar.ImageList.Images.Count - 1;
-            // The Tag string, not the field name, decides the action in toolbar_ButtonClick.
-            ExpandAll.Tag = "c_all";
-            ExpandAll.Enabled = true;
-            ExpandAll.ToolTipText = "Collapse all";
-            Base.MyForm.toolbar.Buttons.Add(ExpandAll);
-            Base.MyForm.toolbar.ImageList.Images.Add((System.Drawing.Icon)rm.GetObject("ExpandAll.ico"));
-            CollapseAll = new ToolBarButton();
             CollapseAll.ImageIndex = Base.MyForm.toolbar.ImageList.Images.Count - 1;
-            CollapseAll.Tag = "e_all";
+            // The Tag string, not the field name, decides the action in toolbar_ButtonClick.
+            CollapseAll.Tag = "c_all";
             CollapseAll.Enabled = true;
-            CollapseAll.ToolTipText = "Expand all";
+            CollapseAll.ToolTipText = "Collapse all";
             Base.MyForm.toolbar.Buttons.Add(CollapseAll);
+            Base.MyForm.toolbar.ImageList.Images.Add((System.Drawing.Icon)rm.GetObject("ExpandAll.ico"));
+            ExpandAll = new ToolBarButton();
+            ExpandAll.ImageIndex = Base.MyForm.toolbar.ImageList.Images.Count - 1;
+            ExpandAll.Tag = "e_all";
+            ExpandAll.Enabled = true;
+            ExpandAll.ToolTipText = "Expand all";
+            Base.MyForm.toolbar.Buttons.Add(ExpandAll);
             Base.MyForm.toolbar.ImageList.Images.Add((System.Drawing.Icon)rm.GetObject("lens.ico"));
             Search = new ToolBarButton();
             Search.ImageIndex = Base.MyForm.toolbar.ImageList.Images.Count - 1;
@@ -83,14 +83,14 @@ namespace MyTodo.Plugins
         {
             if (e.ListOpened)
             {
-                CollapseAll.Enabled = true;
                 ExpandAll.Enabled = true;
+                CollapseAll.Enabled = true;
                 Search.Enabled = true;
             }
             else
             {
-                CollapseAll.Enabled = false;
                 ExpandAll.Enabled = false;
+                CollapseAll.Enabled = false;
                 Search.Enabled = false;
                 // With no list open, the search panel is removed and the toggle is released, so
                 // the next toggle starts from an empty state.
