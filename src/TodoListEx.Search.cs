@@ -21,14 +21,14 @@ namespace MyTodo.Plugins
             sPanel = new Panel();
             sPanel.Dock = DockStyle.Bottom;
             sPanel.Height = 30;
-            Label l = new Label();
-            l.Text = "Search:";
-            l.SetBounds(4, 8, 50, 16);
-            sPanel.Controls.Add(l);
-            t = new TextBox();
-            t.SetBounds(56, 4, 160, 20);
-            t.TextChanged += new EventHandler(t_TextChanged);
-            sPanel.Controls.Add(t);
+            Label label = new Label();
+            label.Text = "Search:";
+            label.SetBounds(4, 8, 50, 16);
+            sPanel.Controls.Add(label);
+            SearchBox = new TextBox();
+            SearchBox.SetBounds(56, 4, 160, 20);
+            SearchBox.TextChanged += new EventHandler(SearchBox_TextChanged);
+            sPanel.Controls.Add(SearchBox);
             Button btn_next = new Button();
             btn_next.Text = "Next";
             btn_next.SetBounds(222, 3, 75, 23);
@@ -42,7 +42,7 @@ namespace MyTodo.Plugins
             b_prev.Click += new EventHandler(b_prev_Click);
             sPanel.Controls.Add(b_prev);
             Base.MyForm.group_todos.Controls.Add(sPanel);
-            t.Focus();
+            SearchBox.Focus();
             Search.Pushed = true;
         }
     }

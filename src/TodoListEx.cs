@@ -13,13 +13,13 @@ namespace MyTodo.Plugins
         }
 
         private const Keys SearchKey = (Keys.Control | Keys.F);
-        private const Keys NextResult = (Keys.F3);
+        private const Keys NextResultKey = (Keys.F3);
         private ToolBarButton CollapseAll;
         private ToolBarButton ExpandAll;
         private ToolBarButton Search;
         private MainController Base;
         private Panel sPanel;
-        private TextBox t;
+        private TextBox SearchBox;
         private int SearchIndex = 0;
         private TodoItem FirstResult, LastResult;
         private bool Found = false;
@@ -62,7 +62,7 @@ namespace MyTodo.Plugins
             Base.MyForm.toolbar.ButtonClick += new ToolBarButtonClickEventHandler(toolbar_ButtonClick);
             // Both hotkeys go to one handler, which tells them apart by the key value.
             Base.MyForm.RegisterHotKey(SearchKey, new HotkeyPressed(OnHotKeyPressed));
-            Base.MyForm.RegisterHotKey(NextResult, new HotkeyPressed(OnHotKeyPressed));
+            Base.MyForm.RegisterHotKey(NextResultKey, new HotkeyPressed(OnHotKeyPressed));
         }
 
         private void OnHotKeyPressed(Keys hotkey)
@@ -71,7 +71,7 @@ namespace MyTodo.Plugins
             {
                 ToggleSearch();
             }
-            if (hotkey == NextResult && t != null)
+            if (hotkey == NextResultKey && SearchBox != null)
             {
                 // F3 goes forward only, the same as the next button.
                 SearchIndex++;
@@ -122,11 +122,11 @@ namespace MyTodo.Plugins
             }
         }
 
-        private void t_TextChanged(object sender, EventArgs e)
+        private void SearchBox_TextChanged(object sender, EventArgs e)
         {
             // New text restarts at the first match.
             SearchIndex = 0;
-            if (t.Text.Length != 0)
+            if (SearchBox.Text.Length != 0)
             {
                 SearchItem();
                 // The navigation buttons are found by their position in the panel's control list,
@@ -165,7 +165,7 @@ namespace MyTodo.Plugins
                 SearchIndex = SearchNodes(Base.MyForm.tview.Nodes, -1);
                 if (LastResult == null)
                 {
-                    Logger.Add("Item '" + t.Text + "' not found.");
+                    Logger.Add("Item '" + SearchBox.Text + "' not found.");
                     return;
                 }
                 else
@@ -188,7 +188,7 @@ namespace MyTodo.Plugins
                 }
                 else
                 {
-                    Logger.Add("Item '" + t.Text + "' not found.");
+                    Logger.Add("Item '" + SearchBox.Text + "' not found.");
                 }
             }
         }
@@ -196,12 +196,12 @@ namespace MyTodo.Plugins
         private int SearchNodes(TreeNodeCollection nodes, int FoundItems)
         {
             TodoItem td;
-            foreach (TreeNode k in nodes)
+            foreach (TreeNode node in nodes)
             {
-                td = (TodoItem)k.Tag;
+                td = (TodoItem)node.Tag;
                 // The match is a case-insensitive substring test, so an empty search text matches
                 // every item.
-                if (td.Name.ToLower().IndexOf(t.Text.ToLower()) != -1)
+                if (td.Name.ToLower().IndexOf(SearchBox.Text.ToLower()) != -1)
                 {
                     FoundItems++;
                     if (FirstResult == null)
@@ -223,7 +223,7 @@ namespace MyTodo.Plugins
                 }
                 // Counting goes on through the children. The Found check below stops the sibling
                 // loops at every level once a match has focus.
-                FoundItems = SearchNodes(k.Nodes, FoundItems);
+                FoundItems = SearchNodes(node.Nodes, FoundItems);
                 if (Found)
                 {
                     break;
