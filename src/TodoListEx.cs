@@ -12,8 +12,8 @@ namespace MyTodo.Plugins
             get { return "0.1"; }
         }
 
-        private const Keys SearchKey = (Keys.Control | Keys.F);
-        private const Keys NextResultKey = (Keys.F3);
+        private const Keys SearchKey = Keys.Control | Keys.F;
+        private const Keys NextResultKey = Keys.F3;
         private ToolBarButton CollapseAll;
         private ToolBarButton ExpandAll;
         private ToolBarButton Search;
@@ -106,9 +106,7 @@ namespace MyTodo.Plugins
 
         private void toolbar_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
         {
-            string x;
-            x = (string)e.Button.Tag;
-            switch (x)
+            switch ((string)e.Button.Tag)
             {
                 case "c_all":
                     Base.MyForm.tview.CollapseAll();
@@ -157,7 +155,7 @@ namespace MyTodo.Plugins
             LastResult = null;
             if (SearchIndex < 0)
             {
-                SearchIndex = int.MaxValue; // 2147483647
+                SearchIndex = int.MaxValue;
                 // With SearchIndex at int.MaxValue no counter can equal it, so this pass counts
                 // every match and leaves LastResult on the final one. The return value is that
                 // match's zero-based index, so the pass below focuses it. With no matches it
@@ -229,7 +227,7 @@ namespace MyTodo.Plugins
                     break;
                 }
             }
-            return (FoundItems);
+            return FoundItems;
         }
 
         private void btn_next_Click(object sender, EventArgs e)
